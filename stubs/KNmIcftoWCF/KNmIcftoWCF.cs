@@ -70,7 +70,7 @@ namespace KNmIcftoWCF
             lock (Proveedores)
             {
                 if (!Proveedores.TryGetValue(ProviderName, out registros)) { throw new FaultException("Proveedor desconocido: " + ProviderName); }
-                registros = Count > 0 ? registros.Take(Count).ToList() : registros.ToList();
+                registros = registros.Where(r => r.Contains(CommandText)).Take(Count > 0 ? Count : int.MaxValue).ToList();
             }
             RecsOut = registros.Count;
             return Encoding.UTF8.GetBytes(string.Join("\n", registros));
