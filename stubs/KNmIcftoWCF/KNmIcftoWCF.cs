@@ -20,7 +20,7 @@ namespace KNmIcftoWCF
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKNmIcfto));
-            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:" + puerto + "/KNmIcftoWCF");
+            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.Transport), "net.tcp://127.0.0.1:" + puerto + "/KNmIcftoWCF");
             host.Open();
             return host;
         }

@@ -182,11 +182,13 @@ namespace KNmIcftoServicio.Tests
                 int errores, registros;
                 string error;
                 Reiniciar();
+                Assert.Contains("El tiempo de inactividad", Error(() => servidor.AS_ApplyUpdates("RECONEXION", Encoding.UTF8.GetBytes("r1"), 0, out errores, ref owner)));
                 Assert.Equal(DBNull.Value, servidor.AS_ApplyUpdates("RECONEXION", Encoding.UTF8.GetBytes("r1"), 0, out errores, ref owner));
                 Reiniciar();
                 servidor.AS_GetRecords("RECONEXION", 0, out registros, 0, "", ref parametros, ref owner);
                 Assert.Equal(1, registros);
                 Reiniciar();
+                Assert.Contains("El tiempo de inactividad", Error(() => servidor.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error)));
                 Assert.Equal(0, servidor.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
             }
         }

@@ -60,8 +60,7 @@ namespace KNmIcftoBD
             catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object local2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (local2 == null) { return System.DBNull.Value; } else { return local2; }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -477,13 +476,7 @@ namespace KNmIcftoBD
             catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object[] varSend = (object[])pDataIN;
-                object[] auxData;
-
-                int ret = com.EjecutarSQL(varSend, out auxData, out pStError);
-                pDataOUT = auxData;
-
-                return ret;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
