@@ -41,11 +41,11 @@ namespace KNmIcftoBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object local;
+            object result;
             try
             {
-                local = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (local == null) { return System.DBNull.Value; } else { return local; }
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null) { return System.DBNull.Value; } else { return result; }
             }
             catch (FaultException ex)
             {
@@ -54,8 +54,8 @@ namespace KNmIcftoBD
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                object local1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (local1 == null) { return System.DBNull.Value; } else { return local1; }
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null) { return System.DBNull.Value; } else { return result; }
             }
             catch (System.TimeoutException ex)
             {
