@@ -443,7 +443,7 @@ namespace KNmIcftoBD
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + "  " + ex.Message); ;
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
